@@ -3,7 +3,7 @@ namespace Start.Cls.Base
     /// <summary>
     /// プロジェクトごとでカスタマイズする箇所を記載する
     /// </summary>
-    public class BaseClassCustom
+    public partial class BaseClassCustom
     {
         /// <summary>
         /// Every helper passes this as the log source; App.g_clsLog must already be open.
