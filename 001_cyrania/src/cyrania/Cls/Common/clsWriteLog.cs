@@ -154,6 +154,8 @@ namespace cyrania.Cls.Common
                 {
                     strlogMessage = strlogMessage + "|" + st.strKey + "#" + st.strValue;
                 }
+
+                Trace.WriteLine(strlogMessage);
             }
         }
         /// <summary>
