@@ -52,7 +52,8 @@ namespace Stubs
             m_clsFtpHost.StartAsync(CancellationToken.None).Wait();
         }
 
-        private static int GetFreePort()
+        /// <summary>空いているポート / a port nothing listens on</summary>
+        public static int GetFreePort()
         {
             var clsListener = new TcpListener(IPAddress.Loopback, 0);
             clsListener.Start();

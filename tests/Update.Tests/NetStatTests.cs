@@ -1,8 +1,8 @@
 using System.IO;
 using System.Net;
-using System.Net.Sockets;
 using cyrania;
 using cyrania.Cls.Net;
+using Stubs;
 using Xunit;
 
 namespace UpdateTests
@@ -24,11 +24,8 @@ namespace UpdateTests
             NetStat clsNetStat = new NetStat();
             Assert.True(clsNetStat.CheckOnline());
 
-            // 接続を拒否するプロキシ / a proxy port that refuses the connection
-            TcpListener clsClosed = new TcpListener(IPAddress.Loopback, 0);
-            clsClosed.Start();
-            WebRequest.DefaultWebProxy = new WebProxy("127.0.0.1", ((IPEndPoint)clsClosed.LocalEndpoint).Port);
-            clsClosed.Stop();
+            // 接続を拒否するプロキシ(空きポート) / a free port, so the proxy refuses the connection
+            WebRequest.DefaultWebProxy = new WebProxy("127.0.0.1", UpdateServer.GetFreePort());
 
             Assert.True(clsNetStat.CheckOnline());
             Assert.False(new NetStat().CheckOnline());
