@@ -69,6 +69,21 @@ public abstract class ServerTestBase : IDisposable
             + "," + arrData.Length + "," + DT_LIST_DATE.ToString("yyyy-MM-dd HH:mm:ss") + "," + Convert.ToHexStringLower(MD5.HashData(arrData));
     }
 
+    /// <summary>
+    /// 入れられないFILE行: a.binはFTPに無く(アプリ側に"old a"あり)、b.binはリスト作成後に変更
+    /// FILE lines that can't be installed: a.bin is not on FTP (the app folder holds "old a"), b.bin changed after the list was made
+    /// </summary>
+    protected string[] BadFileLines()
+    {
+        string strLineA = FileLine("a.bin", "/sub/", "new a");
+        File.Delete(Path.Combine(m_strServerRoot, "files", "a.bin"));
+        string strLineB = FileLine("b.bin", "/sub/", "new b");
+        PutServerFile("files/b.bin", "changed b");
+        Directory.CreateDirectory(cyrania.CommonConst.m_strAppPath + "/sub/");
+        File.WriteAllText(cyrania.CommonConst.m_strAppPath + "/sub/a.bin", "old a");
+        return new[] { strLineA, strLineB };
+    }
+
     public void Dispose()
     {
         m_clsServer.Dispose();

@@ -46,5 +46,24 @@ namespace StartTests
             Assert.Equal(DT_LIST_DATE, File.GetLastWriteTime(CommonConst.m_strAppPath + "/sub/a.bin"));
             Assert.False(File.Exists(Path.Combine(m_strTemp, "outside", "c.bin")));
         }
+
+        [Fact]
+        public void StartList_InstallsNothing_WhenDownloadFailsOrChecksumDiffers()
+        {
+            string[] arrLines = BadFileLines();
+            PutServerFile("updates.example/app/update/start/UpdateListStart.dat", string.Join("\r\n", "CMDCNT,2", arrLines[0], arrLines[1]));
+
+            using (StartUpdateFile clsStartUpdate = new StartUpdateFile())
+            {
+                Assert.True(clsStartUpdate.GetUpdateListFromWeb());
+                while (clsStartUpdate.DoAnalyze(false) != UpdateFile.TYPE_COMMAND.END)
+                {
+                    clsStartUpdate.DoAction();
+                }
+            }
+
+            Assert.Equal("old a", File.ReadAllText(CommonConst.m_strAppPath + "/sub/a.bin"));
+            Assert.False(File.Exists(CommonConst.m_strAppPath + "/sub/b.bin"));
+        }
     }
 }

@@ -112,6 +112,7 @@ namespace UpdateTests
             Assert.True(clsWatch.ElapsedMilliseconds < 1000);
             Assert.Equal(0, clsNone.GetProcessID());
             Assert.True(clsNone.CheckExit());
+            Assert.Equal(0, new ExecProcess("no-such-process-name").GetProcessID());
         }
     }
 }

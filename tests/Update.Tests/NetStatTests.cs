@@ -42,6 +42,9 @@ namespace UpdateTests
             Assert.True(clsNetStat.CheckMaint());
             Assert.False(new NetStat().CheckMaint());
 
+            File.WriteAllText(strMaint, "");
+            Assert.False(new NetStat().CheckMaint());
+
             File.Delete(strMaint);
             Assert.False(new NetStat().CheckMaint());
         }

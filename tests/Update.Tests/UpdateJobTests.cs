@@ -82,6 +82,21 @@ namespace UpdateTests
         }
 
         [Fact]
+        public void UpdateList_InstallsNothing_WhenDownloadFailsOrChecksumDiffers()
+        {
+            // c.binのFTPサーバは停止 / c.bin's FTP server is down
+            string[] arrLines = BadFileLines();
+            string strLineC = FileLine("c.bin", "/sub/", "new c").Replace(":" + m_clsServer.FtpPort + "/", ":" + Stubs.UpdateServer.GetFreePort() + "/");
+            PutServerFile(LIST_PATH, string.Join("\r\n", "CMDCNT,3", arrLines[0], arrLines[1], strLineC));
+
+            RunList(false);
+
+            Assert.Equal("old a", File.ReadAllText(AppFile("a.bin")));
+            Assert.False(File.Exists(AppFile("b.bin")));
+            Assert.False(File.Exists(AppFile("c.bin")));
+        }
+
+        [Fact]
         public void UpdateList_SwitchesToJraVanAddress_AndFailsOn404()
         {
             PutServerFile(LIST_PATH, "CMDCNT,0");

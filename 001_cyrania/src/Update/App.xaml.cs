@@ -58,7 +58,7 @@ namespace Update
 
             // オフラインチェック
             cyrania.Cls.Net.NetStat clsNetStat = cyrania.Cls.Net.NetStat.GetInstance();
-            if (clsNetStat == null)
+            if (clsNetStat != null)
             {
                 clsNetStat.CheckOnline();       //ネットワークチェック
             }

@@ -102,12 +102,12 @@ namespace Update
         private bool CheckJvLinkInistall()
         {
             bool blnJvLinkInstalled = false;
-            if (!Environment.Is64BitOperatingSystem)
-            {  //32bitの場合↓
+            if (Environment.Is64BitOperatingSystem)
+            {  //64bitの場合↓
                 blnJvLinkInstalled = RegistryCom.ExistRegistryPathForLocalMachine(@"SOFTWARE\WOW6432Node\JRA-VAN Data Lab.");
             }
             else
-            {  //64bitの場合↓
+            {  //32bitの場合↓
                 blnJvLinkInstalled = RegistryCom.ExistRegistryPathForLocalMachine(@"SOFTWARE\JRA-VAN Data Lab.");
             }
             return blnJvLinkInstalled;
@@ -216,6 +216,12 @@ namespace Update
             m_lblMax.Content = m_intProgressMax;
             m_lblNow.Content = m_intProgressNow;
             m_strFileName.Content = "完了";
+            // ワーカーの例外を記録して表示する
+            if (e.Error != null)
+            {
+                LOG_ERR("Update NG:" + e.Error.Message);
+                m_strFileName.Content = "エラー";
+            }
             m_prgNow.Maximum = m_intProgressMax;
             m_prgNow.Value = m_intProgressNow;
 

@@ -64,9 +64,9 @@ namespace cyrania.Cls.Common
         /// <param name="_stParameter">格納パラメータ</param>
         public void WriteLogErr(object objSender, string strComment = "", params PARAMETER[] _stParameter)
         {
-            //  2016-08-10 hh:mm:ss:ffff[DEG][PROCESSNAME] クラス名,メソッド名,コメント
+            //  2016-08-10 HH:mm:ss:ffff[DEG][PROCESSNAME] クラス名,メソッド名,コメント
 
-            string strlogMessage = DateTime.Now.ToString("yyyy-MM-dd hh:mm:ss:ffff")
+            string strlogMessage = DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss:ffff")
                                         + ",[RES],[ERR]"
                                         + "," + objSender.GetType().Name
                                         + "," + GetInvokerMethod()
@@ -89,9 +89,9 @@ namespace cyrania.Cls.Common
         {
             lock (m_objSync)
             {
-                //  2016-08-10 hh:mm:ss:ffff[DEG][PROCESSNAME] クラス名,メソッド名,コメント
+                //  2016-08-10 HH:mm:ss:ffff[DEG][PROCESSNAME] クラス名,メソッド名,コメント
 
-                string strlogMessage = DateTime.Now.ToString("yyyy-MM-dd hh:mm:ss:ffff")
+                string strlogMessage = DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss:ffff")
                                             + ",[RES],[OPE]"
                                             + "," + objSender.GetType().Name
                                             + "," + GetInvokerMethod()
@@ -115,9 +115,9 @@ namespace cyrania.Cls.Common
         {
             lock (m_objSync)
             {
-                // 2016-08-10 hh:mm:ss:ffff[DEG][PROCESSNAME] クラス名,メソッド名,コメント
+                // 2016-08-10 HH:mm:ss:ffff[DEG][PROCESSNAME] クラス名,メソッド名,コメント
 
-                string strlogMessage = DateTime.Now.ToString("yyyy-MM-dd hh:mm:ss:ffff")
+                string strlogMessage = DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss:ffff")
                                             + ",[RES],[INF]"
                                             + "," + objSender.GetType().Name
                                             + "," + GetInvokerMethod()
@@ -142,9 +142,9 @@ namespace cyrania.Cls.Common
         {
             lock (m_objSync)
             {
-                //  2016-08-10 hh:mm:ss:ffff[DEG][PROCESSNAME] クラス名,メソッド名,コメント
+                //  2016-08-10 HH:mm:ss:ffff[DEG][PROCESSNAME] クラス名,メソッド名,コメント
 
-                string strlogMessage = DateTime.Now.ToString("yyyy-MM-dd hh:mm:ss:ffff")
+                string strlogMessage = DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss:ffff")
                                             + ",[DEG],[INF]"
                                             + "," + objSender.GetType().Name
                                             + "," + GetInvokerMethod()

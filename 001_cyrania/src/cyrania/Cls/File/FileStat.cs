@@ -44,7 +44,7 @@ namespace cyrania.Cls.File
             try
             {
                 // ファイルを開く
-                using (var fs = new FileStream(strFilePath, FileMode.Open))
+                using (var fs = new FileStream(strFilePath, FileMode.Open, FileAccess.Read))
                 {
                     // MD5変換インスタンスを出力
                     using (var md5 = MD5.Create())

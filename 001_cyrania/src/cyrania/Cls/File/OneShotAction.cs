@@ -70,6 +70,10 @@ namespace cyrania.Cls.File
         {
             try
             {
+                if (strPath != "")
+                {
+                    m_strFilePath = strPath;
+                }
                 Directory.CreateDirectory(CommonConst.m_strMyDocumentPath + "\\DAT\\");
 
                 System.IO.StreamWriter sw = new System.IO.StreamWriter(m_strFilePath);  //テキストファイル

@@ -39,6 +39,11 @@ namespace cyrania.Cls.Net
             try
             {
                 // サーバへアクセス
+                if (m_clsFtpRes != null)
+                {
+                    m_clsFtpRes.Dispose();
+                    m_clsFtpRes = null;
+                }
                 m_clsFtpRes = (FtpWebResponse)clsFtpReq.GetResponse();
                 LOG_INFO("FTP PARAM: URL：" + m_clsFtpRes.ResponseUri.ToString());
                 LOG_INFO("FTP PARAM: StatusCode：" + m_clsFtpRes.StatusCode.ToString());
@@ -70,7 +75,7 @@ namespace cyrania.Cls.Net
             }
 
 
-            return m_clsFtpRes.StatusCode;
+            return (m_clsFtpRes != null ? m_clsFtpRes.StatusCode : FtpStatusCode.Undefined);
         }
 
         /// <summary>

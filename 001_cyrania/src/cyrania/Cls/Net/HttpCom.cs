@@ -33,6 +33,7 @@ namespace cyrania.Cls.Net
         public HttpStatusCode DoAccess(string strURL, string strUser = "", string strPass = "")
         {
             HttpWebRequest clsHttpReq = (HttpWebRequest)WebRequest.Create(strURL);
+            clsHttpReq.Credentials = new NetworkCredential(strUser, strPass);
 
             try
             {
@@ -69,12 +70,12 @@ namespace cyrania.Cls.Net
                     LOG_INFO("HTTP PARAM: URL：" + m_clsHttpRes.ResponseUri.ToString());
                     LOG_INFO("HTTP PARAM: StatusCode：" + m_clsHttpRes.StatusCode.ToString());
                     LOG_INFO("HTTP PARAM: StatusDescription：" + m_clsHttpRes.StatusDescription);
-                    return HttpStatusCode.InternalServerError;
+                    return m_clsHttpRes.StatusCode;
 
                 }
                 else
                 {
-                    System.Console.WriteLine(WeEx.Message);
+                    LOG_ERR("Http EX MESSAGE：" + WeEx.Message);
                     return HttpStatusCode.InternalServerError;
                 }
             }

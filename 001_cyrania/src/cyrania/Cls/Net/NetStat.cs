@@ -60,7 +60,7 @@ namespace cyrania.Cls.Net
 
             string strData;
             GetData(out strData);
-            if (strData.Substring(0,1) == "1")
+            if (strData.Length > 0 && strData.Substring(0,1) == "1")
             {
                 m_blnMaint = true;
                 return (m_blnMaint);

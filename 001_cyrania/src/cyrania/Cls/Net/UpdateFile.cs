@@ -239,12 +239,13 @@ namespace cyrania.Cls.Net
         {
             FtpCom clsFtp = new FtpCom();
 
-            // FTPアクセス
+            // FTPアクセス(データ転送開始で成功)
             if (clsFtp.DoAccess(m_LstrCommandParts[(int)SP_DLFILE.FTP_PATH]
                             , CommonConst.FTP_USER
-                            , CommonConst.FTP_PASS	) == FtpStatusCode.FileActionOK)
+                            , CommonConst.FTP_PASS	) != FtpStatusCode.OpeningData)
             {
                 LOG_ERR("DLFILE Access NG");
+                clsFtp.Dispose();
                 return (false);
             }
 
@@ -272,18 +273,30 @@ namespace cyrania.Cls.Net
             }
 
             // ダウンロードファイルの取得
-            do
+            try
             {
-                intCntRead = clsFtp.GetFileData(ref clsFileStream);
+                do
+                {
+                    intCntRead = clsFtp.GetFileData(ref clsFileStream);
 
+                }
+                while (intCntRead != 0);
             }
-            while (intCntRead != 0);
+            finally
+            {
+                // 後処理
+                clsFileStream.Close();
+                clsFileStream.Dispose();
+                clsFtp.Dispose();
+            }
 
-            // 後処理
-            clsFileStream.Close();
-            clsFileStream.Dispose();
-            clsFtp.Dispose();
-
+            // チェックサムが一致しないファイルは残さない
+            if (FileStat.GetCheckSum(strLocalFilePath) != m_LstrCommandParts[(int)SP_DLFILE.CHECK_SUM])
+            {
+                LOG_ERR("DLFILE CheckSum NG:" + strLocalFilePath);
+                System.IO.File.Delete(strLocalFilePath);
+                return (false);
+            }
 
             // ステータス更新処理
             DoAction_DownLoadFile_StatUpdate();

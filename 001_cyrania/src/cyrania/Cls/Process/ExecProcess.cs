@@ -41,7 +41,13 @@ namespace cyrania.Cls.Process
         /// <param name="_strProcessName"></param>
         public ExecProcess(string _strProcessName)
         {
-            m_clsProcess = System.Diagnostics.Process.GetProcessesByName(_strProcessName)[0];
+            System.Diagnostics.Process[] arrProcess = System.Diagnostics.Process.GetProcessesByName(_strProcessName);
+            // 実行中でなければnull、複数あれば先頭以外を破棄
+            m_clsProcess = (arrProcess.Length > 0) ? arrProcess[0] : null;
+            for (int i = 1; i < arrProcess.Length; i++)
+            {
+                arrProcess[i].Dispose();
+            }
         }
         /// <summary>
         /// プロセスIDを取得する
@@ -95,6 +101,10 @@ namespace cyrania.Cls.Process
             {
                 if (disposing)
                 {
+                    if (m_clsProcess != null)
+                    {
+                        m_clsProcess.Dispose();
+                    }
                     m_clsProcess = null;
                 }
             }

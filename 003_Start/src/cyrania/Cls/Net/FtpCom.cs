@@ -34,6 +34,11 @@ namespace cyrania.Cls.Net
             clsFtpReq.UsePassive = true;
             try
             {
+                if (m_clsFtpRes != null)
+                {
+                    m_clsFtpRes.Dispose();
+                    m_clsFtpRes = null;
+                }
                 m_clsFtpRes = (FtpWebResponse)clsFtpReq.GetResponse();
                 LOG_INFO("FTP PARAM: URL：" + m_clsFtpRes.ResponseUri.ToString());
                 LOG_INFO("FTP PARAM: StatusCode：" + m_clsFtpRes.StatusCode.ToString());

@@ -40,6 +40,7 @@ namespace cyrania.Cls.Net
         public HttpStatusCode DoAccess(string strURL, string strUser = "", string strPass = "")
         {
             HttpWebRequest clsHttpReq = (HttpWebRequest)WebRequest.Create(strURL);
+            clsHttpReq.Credentials = new NetworkCredential(strUser, strPass);
 
             try
             {
@@ -67,9 +68,9 @@ namespace cyrania.Cls.Net
                     LOG_INFO("HTTP PARAM: URL：" + m_clsHttpRes.ResponseUri.ToString());
                     LOG_INFO("HTTP PARAM: StatusCode：" + m_clsHttpRes.StatusCode.ToString());
                     LOG_INFO("HTTP PARAM: StatusDescription：" + m_clsHttpRes.StatusDescription);
-                    return HttpStatusCode.InternalServerError;
+                    return m_clsHttpRes.StatusCode;
                 }
-                Console.WriteLine(clsEx.Message);
+                LOG_ERR("Http EX MESSAGE：" + clsEx.Message);
                 return HttpStatusCode.InternalServerError;
             }
         }

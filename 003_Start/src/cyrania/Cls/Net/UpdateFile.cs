@@ -208,9 +208,11 @@ namespace cyrania.Cls.Net
             // 対象ファイルがある場合は、異なるチェックサムがある場合ダウンロードする
             FtpCom clsFtp = new FtpCom();
             FtpStatusCode resSts = clsFtp.DoAccess(m_LstrCommandParts[(int)SP_DLFILE.FTP_PATH], "<ftp-user>", "<ftp-password>");
-            if (resSts == FtpStatusCode.FileActionOK)
+            // データ転送開始で成功
+            if (resSts != FtpStatusCode.OpeningData)
             {
                 LOG_ERR("DLFILE Access NG");
+                clsFtp.Dispose();
                 return false;
             }
             // 保存ディレクトリを確認する
@@ -229,13 +231,26 @@ namespace cyrania.Cls.Net
             {
                 return false;
             }
-            do
+            try
             {
-                nByteSize = clsFtp.GetFileData(ref clsFileStream);
-            } while (nByteSize != 0);
-            clsFileStream.Close();
-            clsFileStream.Dispose();
-            clsFtp.Dispose();
+                do
+                {
+                    nByteSize = clsFtp.GetFileData(ref clsFileStream);
+                } while (nByteSize != 0);
+            }
+            finally
+            {
+                clsFileStream.Close();
+                clsFileStream.Dispose();
+                clsFtp.Dispose();
+            }
+            // チェックサムが一致しないファイルは残さない
+            if (FileStat.GetCheckSum(strPathLocalFile) != m_LstrCommandParts[(int)SP_DLFILE.CHECK_SUM])
+            {
+                LOG_ERR("DLFILE CheckSum NG:" + strPathLocalFile);
+                System.IO.File.Delete(strPathLocalFile);
+                return false;
+            }
             DoAction_DownLoadFile_StatUpdate();
             LOG_INFO("DLFILE Create OK");
             return true;
