@@ -57,7 +57,7 @@ namespace Update
         private void Window_Loaded(object sender, RoutedEventArgs e)
         {
             // オフライン状態の場合をチェックして継続不可を通知する
-            NetStat clsNetStat = new NetStat();
+            NetStat clsNetStat = NetStat.GetInstance();
             if (!clsNetStat.CheckOnline())  /*ネットワークへの接続可否チェック。つながってなかったらfalseが返る*/
             {
                 /*Offline確認時*/
