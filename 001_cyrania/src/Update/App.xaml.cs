@@ -67,19 +67,19 @@ namespace Update
             g_clsMessageBox = new MessageBox.MessageCtrl();
 
             // Element 0 is the executable path, so a length of 2 means exactly one argument.
-            string[] arrLength = Environment.GetCommandLineArgs();
-            g_clsLog.WriteLogInfo(this, arrLength.Length.ToString());
-            if (arrLength.Length == 2)
+            string[] arrArgs = Environment.GetCommandLineArgs();
+            g_clsLog.WriteLogInfo(this, arrArgs.Length.ToString());
+            if (arrArgs.Length == 2)
             {
                 // With the argument KEIBA, startup only pauses for a fixed 3000 ms.
-                if (arrLength[1] == "KEIBA")
+                if (arrArgs[1] == "KEIBA")
                 {
                     System.Threading.Thread.Sleep(3000);
                 }
                 else
                 {
                     // 起動時引数にProcessIDが付いているので待つ
-                    cyrania.Cls.Process.ExecProcess clsProc = new cyrania.Cls.Process.ExecProcess(int.Parse(arrLength[1]));
+                    cyrania.Cls.Process.ExecProcess clsProc = new cyrania.Cls.Process.ExecProcess(int.Parse(arrArgs[1]));
                     // Any other single argument is parsed as a process ID, and int.Parse throws if
                     // it is not numeric. A returned ID of 0 skips the wait.
                     if (clsProc.GetProcessID() != 0)

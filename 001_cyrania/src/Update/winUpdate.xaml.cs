@@ -99,7 +99,7 @@ namespace Update
         }
 
 
-        private bool CheckJvLinkInistall()
+        private bool CheckJvLinkInstall()
         {
             bool blnJvLinkInstalled = false;
             if (Environment.Is64BitOperatingSystem)

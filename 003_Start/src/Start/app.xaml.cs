@@ -47,12 +47,12 @@ namespace Start
             // カレントディレクトリ取得
             cyrania.CommonConst.m_strAppPath = Directory.GetCurrentDirectory();
             // Logs go under the user's Documents folder, not the application folder.
-            string AppDataPath = System.Environment.GetFolderPath(Environment.SpecialFolder.Personal) + "\\Cyrania\\";
+            string strMyDocumentPath = System.Environment.GetFolderPath(Environment.SpecialFolder.Personal) + "\\Cyrania\\";
 
             // ログ初期化
-            Directory.CreateDirectory(AppDataPath + "\\LOG\\");
+            Directory.CreateDirectory(strMyDocumentPath + "\\LOG\\");
             g_clsLog = new cyrania.Cls.Common.clsWriteLog();
-            g_clsLog.OpenFile(AppDataPath + "\\LOG\\");
+            g_clsLog.OpenFile(strMyDocumentPath + "\\LOG\\");
             g_clsLog.WriteLogInfo("------------- Start.exe Start -------------");
 
             //NetStat

@@ -4,7 +4,7 @@ namespace Update.Cls.Base
 {
     /// <summary>
     /// This is not an Exception type. Constructing one logs the given exception and, unless
-    /// _DoNotShudown is true, ends the process with exit code 0.
+    /// _DoNotShutdown is true, ends the process with exit code 0.
     /// </summary>
     public class KnException : BaseClassCustom
     {
@@ -12,8 +12,8 @@ namespace Update.Cls.Base
         /// エラーハンドリング
         /// </summary>
         /// <param name="inner">発生した例外</param>
-        /// <param name="_DoNotShudown">終了させないなら、true</param>
-        public KnException(Exception inner, bool _DoNotShudown = false)
+        /// <param name="_DoNotShutdown">終了させないなら、true</param>
+        public KnException(Exception inner, bool _DoNotShutdown = false)
         {
             // inner must not be null, because its members are read below.
             string strLogText = "例外が発生しました。\n";
@@ -26,7 +26,7 @@ namespace Update.Cls.Base
 
             LOG_ERR(strLogText);
 
-            if (!_DoNotShudown)
+            if (!_DoNotShutdown)
             {
                 //全力緊急回避をするなら、終了
                 System.Environment.Exit(0);

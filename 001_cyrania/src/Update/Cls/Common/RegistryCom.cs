@@ -14,7 +14,7 @@ namespace Update.Cls.Common
         /// <param name="_strPath">読み取るレジストリがあるディレクトリ</param>
         /// <param name="_strKey">取得したいレジストリの名前</param>
         /// <returns></returns>
-        public static string ReadRegistryForeLocalMachine(string _strPath, string _strKey)
+        public static string ReadRegistryForLocalMachine(string _strPath, string _strKey)
         {
             //ローカルマシンの_strPathにアクセス
             RegistryKey pKey = Registry.LocalMachine.OpenSubKey(_strPath, false);
@@ -27,11 +27,11 @@ namespace Update.Cls.Common
                 return "";
             }
             //レジストリの値を取得
-            string v2 = (string)pKey.GetValue(_strKey, "");
+            string strValue = (string)pKey.GetValue(_strKey, "");
 
             pKey.Close();
             //取得した値を返す
-            return v2;
+            return strValue;
 
         }
 

@@ -22,10 +22,10 @@ namespace cyrania.Cls.Common
         {
             public string strKey;
             public string strValue;
-            public PARAMETER(string v1, string v2 = "")
+            public PARAMETER(string _strKey, string _strValue = "")
             {
-                strKey = v1;
-                strValue = v2;
+                strKey = _strKey;
+                strValue = _strValue;
             }
         }
         /// <summary>
@@ -38,8 +38,8 @@ namespace cyrania.Cls.Common
         /// <summary>
         /// 書き込みログオープン
         /// </summary>
-        /// <param name="inFileParh">ファイルパス</param>
-        public bool OpenFile(string inFileParh)
+        /// <param name="inFilePath">ファイルパス</param>
+        public bool OpenFile(string inFilePath)
         {
             if (m_clsTraceListener != null)
             {
@@ -52,7 +52,7 @@ namespace cyrania.Cls.Common
             m_clsTraceListener = (DefaultTraceListener)Trace.Listeners["Default"];
             string strDateTime = DateTime.Now.ToString("yyyyMMdd");
             string strProcName = System.IO.Path.GetFileName(System.Environment.GetCommandLineArgs()[0]);
-            m_clsTraceListener.LogFileName = inFileParh + "\\" + strDateTime + "_" + strProcName + ".log";
+            m_clsTraceListener.LogFileName = inFilePath + "\\" + strDateTime + "_" + strProcName + ".log";
 
             return true;
         }

@@ -49,19 +49,19 @@ namespace cyrania.Cls.Net
                     GetSetDataFirst(ref m_clsFtpRes);
                 }
             }
-            catch (WebException e2)
+            catch (WebException WeEx)
             {
                 //when FtpWebResponse excute.
-                if (e2.Status == WebExceptionStatus.ProtocolError)
+                if (WeEx.Status == WebExceptionStatus.ProtocolError)
                 {
-                    m_clsFtpRes = (FtpWebResponse)e2.Response;
+                    m_clsFtpRes = (FtpWebResponse)WeEx.Response;
                     LOG_INFO("FTP PARAM: URL：" + m_clsFtpRes.ResponseUri.ToString());
                     LOG_INFO("FTP PARAM: StatusCode：" + m_clsFtpRes.StatusCode.ToString());
                     LOG_INFO("FTP PARAM: StatusDescription：" + m_clsFtpRes.StatusDescription);
                 }
                 else
                 {
-                    LOG_ERR("Ftp ProtocolError EX MESSAGE：" + e2.Message);
+                    LOG_ERR("Ftp ProtocolError EX MESSAGE：" + WeEx.Message);
                 }
             }
             return (m_clsFtpRes != null ? m_clsFtpRes.StatusCode : FtpStatusCode.Undefined);
