@@ -191,11 +191,10 @@ namespace Update
                 //更新日時を取得。(バイト数⇒日付へ置き換え）
                 DateTime dt = System.IO.File.GetLastWriteTime(fileName);
                 //今日から1か月前の日付を取得。
-                long lonYear = dt.Ticks;
                 DateTime dtNow = DateTime.Now;
                 dtNow = dtNow.AddMonths(-1);
                 //最終更新日が1か月前より古かったら、削除
-                if (lonYear < dtNow.Ticks)
+                if (dt < dtNow)
                 {
                     System.IO.File.Delete(fileName);
                 }

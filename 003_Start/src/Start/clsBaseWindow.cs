@@ -13,7 +13,6 @@ namespace Start
 
             this.m_enumWindowStat = WINDOW_STS.OPEN_STILL;
             m_boolIsMoveWindowDrag = true;
-            return;
         }
         #region ウィンドウコントロール関数
         public void ShowWindow()

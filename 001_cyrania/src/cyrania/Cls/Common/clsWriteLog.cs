@@ -46,8 +46,6 @@ namespace cyrania.Cls.Common
                 m_clsTraceListener.Dispose();
                 m_clsTraceListener = null;
             }
-            m_clsTraceListener = new DefaultTraceListener();
-
             // トレース系の初期化
             m_clsTraceListener = (DefaultTraceListener)Trace.Listeners["Default"];
             string strDateTime = DateTime.Now.ToString("yyyyMMdd");

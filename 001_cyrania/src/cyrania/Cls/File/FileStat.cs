@@ -20,7 +20,7 @@ namespace cyrania.Cls.File
             }
             catch(Exception ex)
             {
-                KnException KnEx = new KnException( ex, false);
+                new KnException( ex, false);
                 return (new DateTime());
             }
         }
@@ -34,7 +34,7 @@ namespace cyrania.Cls.File
             }
             catch (Exception ex)
             {
-                KnException KnEx = new KnException(ex, false);
+                new KnException(ex, false);
                 return (0);
             }
         }
@@ -62,7 +62,7 @@ namespace cyrania.Cls.File
             }
             catch (Exception ex)
             {
-                KnException KnEx = new KnException(ex, false);
+                new KnException(ex, false);
                 return ("");
             }
 

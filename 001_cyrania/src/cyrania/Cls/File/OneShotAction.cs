@@ -61,7 +61,7 @@ namespace cyrania.Cls.File
             }
             catch (Exception ex)
             {
-                KnException KnEx = new KnException(ex, false);
+                new KnException(ex, false);
                 return (false);
             }
 
@@ -84,7 +84,7 @@ namespace cyrania.Cls.File
             }
             catch (Exception ex)
             {
-                KnException KnEx = new KnException(ex, false);
+                new KnException(ex, false);
                 return (false);
             }
 
@@ -103,7 +103,7 @@ namespace cyrania.Cls.File
             }
             catch (Exception ex)
             {
-                KnException KnEx = new KnException(ex, false);
+                new KnException(ex, false);
                 return (false);
             }
 
@@ -126,7 +126,7 @@ namespace cyrania.Cls.File
             }
             catch (Exception ex)
             {
-                KnException KnEx = new KnException(ex, false);
+                new KnException(ex, false);
                 return;
             }
 
@@ -168,7 +168,7 @@ namespace cyrania.Cls.File
             }
             catch (Exception ex)
             {
-                KnException KnEx = new KnException(ex, false);
+                new KnException(ex, false);
             }
         
         }
@@ -187,7 +187,7 @@ namespace cyrania.Cls.File
             }
             catch (Exception ex)
             {
-                KnException KnEx = new KnException(ex, false);
+                new KnException(ex, false);
             }
         }
     }

@@ -85,8 +85,6 @@ namespace cyrania.Cls.Net
         /// <param name="clsRes"></param>
         public void GetSetDataFirst (ref FtpWebResponse clsRes)
         {
-            // 文字コード変換クラスを生成
-            Encoding clsEnc =  System.Text.Encoding.GetEncoding("Shift_JIS");
             // ストリームを取得する
             m_clsStream = clsRes.GetResponseStream();
         }

@@ -30,7 +30,7 @@ namespace cyrania.Cls.Net
         public FtpStatusCode DoAccess(string strURL,string strUser,string strPass)
         {
             FtpWebRequest clsFtpReq = (FtpWebRequest)WebRequest.Create(strURL);
-            clsFtpReq.Credentials = (System.Net.ICredentials)(new NetworkCredential(strUser, strPass));
+            clsFtpReq.Credentials = new NetworkCredential(strUser, strPass);
             clsFtpReq.UsePassive = true;
             try
             {
@@ -68,7 +68,6 @@ namespace cyrania.Cls.Net
         }
         public void GetSetDataFirst(ref FtpWebResponse clsRes)
         {
-            Encoding clsEnc = Encoding.GetEncoding("Shift_JIS");
             m_clsStream = clsRes.GetResponseStream ();
         }
         public int GetFileData(ref FileStream clsFileStream)

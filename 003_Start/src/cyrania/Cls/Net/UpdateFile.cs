@@ -57,8 +57,7 @@ namespace cyrania.Cls.Net
         #region アップデート対象ファイルパス情報取得
         public virtual string getFtpPath()
         {
-            string strPath = "";
-            return strPath;
+            return "";
         }
         public virtual string getUpdateListPath()
         {
