@@ -46,15 +46,15 @@ namespace Update
             cyrania.CommonConst.m_strAppPath              = System.IO.Directory.GetCurrentDirectory();       // ルートフォルダ呼び出し
 
             //ログパスの作成
-            cyrania.CommonConst.m_strMyDocumentPath       = Environment.GetFolderPath(Environment.SpecialFolder.Personal) + "\\Cyrania\\";      // マイドキュメントパス作る
+            cyrania.CommonConst.m_strMyDocumentPath       = Environment.GetFolderPath(Environment.SpecialFolder.Personal) + cyrania.CommonConst.DIR_APP;      // マイドキュメントパス作る
             //MyDocumentsを探す (ドキュメントや設定フォルダがある場所。通常は c:\Users\USER名\Documents あたりを指す)
-            System.IO.Directory.CreateDirectory(cyrania.CommonConst.m_strMyDocumentPath + "\\LOG\\");
+            System.IO.Directory.CreateDirectory(cyrania.CommonConst.m_strMyDocumentPath + cyrania.CommonConst.DIR_LOG);
 
             //グローバルなオブジェクトの生成
             g_clsLog = new cyrania.Cls.Common.clsWriteLog();
             // Must follow the CreateDirectory above. Every later LOG_* call depends on this log
             // being open.
-            g_clsLog.OpenFile(cyrania.CommonConst.m_strMyDocumentPath + "\\LOG\\");   //”(マイドキュメントパス)+¥ログ”にログを出力するように指定
+            g_clsLog.OpenFile(cyrania.CommonConst.m_strMyDocumentPath + cyrania.CommonConst.DIR_LOG);   //”(マイドキュメントパス)+¥ログ”にログを出力するように指定
 
             // オフラインチェック
             cyrania.Cls.Net.NetStat clsNetStat = cyrania.Cls.Net.NetStat.GetInstance();

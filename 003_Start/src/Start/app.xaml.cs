@@ -47,12 +47,12 @@ namespace Start
             // カレントディレクトリ取得
             cyrania.CommonConst.m_strAppPath = Directory.GetCurrentDirectory();
             // Logs go under the user's Documents folder, not the application folder.
-            string strMyDocumentPath = System.Environment.GetFolderPath(Environment.SpecialFolder.Personal) + "\\Cyrania\\";
+            string strMyDocumentPath = System.Environment.GetFolderPath(Environment.SpecialFolder.Personal) + cyrania.CommonConst.DIR_APP;
 
             // ログ初期化
-            Directory.CreateDirectory(strMyDocumentPath + "\\LOG\\");
+            Directory.CreateDirectory(strMyDocumentPath + cyrania.CommonConst.DIR_LOG);
             g_clsLog = new cyrania.Cls.Common.clsWriteLog();
-            g_clsLog.OpenFile(strMyDocumentPath + "\\LOG\\");
+            g_clsLog.OpenFile(strMyDocumentPath + cyrania.CommonConst.DIR_LOG);
             g_clsLog.WriteLogInfo("------------- Start.exe Start -------------");
 
             //NetStat

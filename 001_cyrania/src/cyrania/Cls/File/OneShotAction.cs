@@ -28,7 +28,7 @@ namespace cyrania.Cls.File
         private string m_strData = CstrDefaultData;
 
         // 格納ファイルパス
-        private string m_strFilePath = CommonConst.m_strMyDocumentPath + "\\DAT\\OneshotAction.ksd";
+        private string m_strFilePath = CommonConst.m_strMyDocumentPath + CommonConst.DIR_DAT + CommonConst.DAT_ONESHOT_ACTION;
 
         public bool ReadFile(string strPath= "" )
         {
@@ -74,7 +74,7 @@ namespace cyrania.Cls.File
                 {
                     m_strFilePath = strPath;
                 }
-                Directory.CreateDirectory(CommonConst.m_strMyDocumentPath + "\\DAT\\");
+                Directory.CreateDirectory(CommonConst.m_strMyDocumentPath + CommonConst.DIR_DAT);
 
                 System.IO.StreamWriter sw = new System.IO.StreamWriter(m_strFilePath);  //テキストファイル
                 sw.WriteLine(m_strData);// 書き込み
@@ -179,7 +179,7 @@ namespace cyrania.Cls.File
             try
             {
                 // Win5週末出馬管理表を削除
-                string StrDelFile = CommonConst.m_strMyDocumentPath + "\\DAT\\DB\\" + CommonConst.DB_DBSYUSIWIN5;
+                string StrDelFile = CommonConst.m_strMyDocumentPath + CommonConst.DIR_DB + CommonConst.DB_DBSYUSIWIN5;
                 if (System.IO.File.Exists(StrDelFile) == true)
                 {
                     System.IO.File.Delete(StrDelFile);

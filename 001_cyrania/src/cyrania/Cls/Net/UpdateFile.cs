@@ -151,7 +151,7 @@ namespace cyrania.Cls.Net
             m_LstrCommandParts.Clear();
             m_LstrCommandParts.AddRange(strReadLine.Split(','));
 
-            switch (m_LstrCommandParts[0])
+            switch (m_LstrCommandParts[(int)SP_DATACOUNT.TYPE])
             {
                 case "CMDCNT":
                     m_strCommandString = "アップデート準備中";
