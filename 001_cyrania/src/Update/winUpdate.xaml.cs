@@ -186,7 +186,7 @@ namespace Update
         /// </summary>
         private void DoDeleteOldLog()
         {
-            foreach (var fileName in Directory.EnumerateFiles(Environment.GetFolderPath(Environment.SpecialFolder.Personal) + cyrania.CommonConst.DIR_APP + cyrania.CommonConst.DIR_LOG, "*", SearchOption.AllDirectories))
+            foreach (var fileName in Directory.EnumerateFiles(cyrania.CommonConst.m_strMyDocumentPath + cyrania.CommonConst.DIR_LOG, "*", SearchOption.AllDirectories))
             {
                 //更新日時を取得。(バイト数⇒日付へ置き換え）
                 DateTime dt = System.IO.File.GetLastWriteTime(fileName);
